@@ -68,8 +68,7 @@ namespace Dorbevio.API.Utilities.ServiceLocator
         {
             Initialize();                                   //Compose if not already composed.
             AttributedModelServices.SatisfyImportsOnce(Container, host);
-            T instance = Container.GetExportedValue<T>();   // Return the instance
-            return instance;
+            return Container.GetExportedValue<T>();         // Return the instance
         }
 
         [DebuggerStepThrough]
@@ -79,8 +78,7 @@ namespace Dorbevio.API.Utilities.ServiceLocator
             {
 
                 Initialize();                                   //Compose if not already composed.
-                T instance = Container.GetExportedValue<T>();   // Return the instance
-                return instance;
+                return Container.GetExportedValue<T>();         // Return the instance
 
             }
             catch(Exception ex)
